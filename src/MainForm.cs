@@ -1069,16 +1069,16 @@ namespace Client
                         }
                         else
                         {
-                            int progress = new MyConvert().BytesToUint16(back, 8);
-                            if (progress > 100)
+                            int eraseProgress = new MyConvert().BytesToUint16(back, 8);
+                            if (eraseProgress > 100)
                             {
-                                progress = 100;
+                                eraseProgress = 100;
                             }
-                            if (progress != last_progress)
+                            if (eraseProgress != last_progress)
                             {
-                                last_progress = progress;
-                                ctLog.WriteLine("进度查询成功: " + progress.ToString() + "% ");
-                                WorkerThread.Post2Main(WorkerThread_main_cb, new Message() { MessageType = Message.MessType.擦除进度更新, sta1 = progress });
+                                last_progress = eraseProgress;
+                                ctLog.WriteLine("进度查询成功: " + eraseProgress.ToString() + "% ");
+                                WorkerThread.Post2Main(WorkerThread_main_cb, new Message() { MessageType = Message.MessType.擦除进度更新, sta1 = eraseProgress });
                             }
                             System.Threading.Thread.Sleep(200);
                         }

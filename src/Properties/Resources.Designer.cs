@@ -1,0 +1,30 @@
+namespace Client.Properties
+{
+    /// <summary>
+    /// 强类型资源类, 读取 Properties/Resources.resx 中的资源。
+    /// </summary>
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                {
+                    resourceMan = new global::System.Resources.ResourceManager("Client.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Drawing.Bitmap refresh_ioc
+        {
+            get
+            {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("refresh_ioc")));
+            }
+        }
+    }
+}
