@@ -141,8 +141,9 @@ namespace Device
                         Reply(5, 0, 0, 0, 8);
                         break;
                     }
-                    image.Write(data, 6, data[4] << 8 | data[5]);
-                    nextOffset += data[4] << 8 | data[5];
+                    int length = data[4] << 8 | data[5];
+                    image.Write(data, 6, length);
+                    nextOffset += length;
                     Reply(5, 0, 0, 0, 1);
                     break;
                 case 6://运行固件
