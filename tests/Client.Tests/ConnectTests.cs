@@ -1,3 +1,4 @@
+using System;
 using System.IO.Ports;
 using System.Windows.Forms;
 using Xunit;
@@ -24,10 +25,10 @@ namespace Client.Tests
                 Assert.Contains("设置波特率: 115200", line.Output);
                 Assert.True(app.Read(() => app.Get<SerialPort>("uart1").IsOpen && app.Get<SerialPort>("uart1").BaudRate == 115200));
                 // The heartbeat is function 1 every 2 s once connected, each frame logged in hex.
-                App.WaitFor(() => app.FileLog().Split(new[] { "系统状态 = Connected" }, 0)[1].Contains("Rx:5A A5 01 01"), 5000);
-                string connected = app.FileLog().Split(new[] { "系统状态 = Connected" }, 0)[1];
-                Assert.Contains("Tx:5A A5 01 01 00 00 10 C4", connected);
-                Assert.Contains("Rx:5A A5 01 01 00 0C 4A 4D 34 32 30 54 00 56 31 2E 30 00", connected);
+                Func<string> connected = () => app.FileLog().Split(new[] { "系统状态 = Connected" }, 0)[1];
+                App.WaitFor(() => connected().Contains("Rx:5A A5 01 01"), 5000);
+                Assert.Contains("Tx:5A A5 01 01 00 00 10 C4", connected());
+                Assert.Contains("Rx:5A A5 01 01 00 0C 4A 4D 34 32 30 54 00 56 31 2E 30 00", connected());
             }
         }
 
