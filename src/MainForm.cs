@@ -639,9 +639,10 @@ namespace Client
             byte[] binFileData = null;
             byte[] PackerCheckData = null;
             ctLog.WriteLine("选择了新固件:" + path);
+            校验通过的固件 = null;
             try
             {
-                fs = new FileStream(path, FileMode.Open);
+                fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 br = new BinaryReader(fs);
                 infoTmp.Size = (int)fs.Length;
                 // Files under 2048 bytes are refused. Download reads bytes 1024 to 2047 of the
@@ -728,6 +729,7 @@ namespace Client
 
                     WorkerThread.Post2Main(WorkerThread_main_cb, new Message() { MessageType = Message.MessType.固件校验及解析完成, sta1 = 0, str1 = "固件校验成功", Obj1 = infoTmp });
                     ctLog.WriteLine("固件校验成功");
+                    校验通过的固件 = path;
                 }
                 else
                 {
@@ -951,6 +953,7 @@ namespace Client
 
         int MaxPackageLen;
         public string BL_Ver;
+        string 校验通过的固件;//最近一次校验通过的固件路径,只在子线程中读写
         Client.Class.FileLog.FileLog ctLog;//在子线程中创建日志
 
         /*******************************设备下载会话*************************/
@@ -967,7 +970,7 @@ namespace Client
                 //创建一个文件流
                 try
                 {
-                    FileStream fs = new FileStream(softConfig.FirmwarePath, FileMode.Open);
+                    FileStream fs = new FileStream(softConfig.FirmwarePath, FileMode.Open, FileAccess.Read);
                     fs.Seek(0, SeekOrigin.Begin);
                     FW_Length = fs.Length;
                     BinaryReader br = new BinaryReader(fs);
@@ -984,6 +987,13 @@ namespace Client
             else
             {
                 stop(-13, "选择的固件不存在");
+                return false;
+            }
+            // Only the file that last passed 固件校验解析 is written, so a file refused there
+            // (another model, a bad hash, under 2048 bytes) stops here.
+            if (softConfig.FirmwarePath != 校验通过的固件)
+            {
+                stop(-11, "固件未通过校验");
                 return false;
             }
 
@@ -1566,7 +1576,9 @@ namespace Client
                 Label_FWVer.Visible = false;
                 Label_FWDate.Visible = false;
                 Label_FWSize.Visible = false;
-                MessageBox.Show("路径错误或文件不存在!", "错误:");
+                // No box while the path is being typed into the box itself.
+                if (!Box_FirmwarePath.Focused)
+                    MessageBox.Show("路径错误或文件不存在!", "错误:");
             }
         }
 

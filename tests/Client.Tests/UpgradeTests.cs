@@ -70,5 +70,29 @@ namespace Client.Tests
                 app.WaitLog("已停止! 原因:错误,-31,设备未连接,请先连接设备");
             }
         }
+
+        [Fact]
+        public void StartWithAFileTheCheckRefusedStopsWithMinus11()
+        {
+            var cases = new[]
+            {
+                new { Code = "-8,选择的固件不适用该设备或软件", Path = Fw.Make("JM341", 4096) },
+                new { Code = "-6,固件长度不足", Path = Fw.Make("JM420T", 2047) },
+            };
+            foreach (var c in cases)
+            {
+                using (Line line = new Line("JM420T", 256))
+                using (App app = new App("JM420T"))
+                {
+                    app.SetPath(c.Path);
+                    Assert.Equal("固件加载失败: " + c.Code, app.Answer("OK"));
+                    app.Connect(line, "OK");
+                    app.WaitLog("设备连接成功!");
+                    app.Click("Btn_StartDownload");
+                    app.WaitLog("已停止! 原因:错误,-11,固件未通过校验");
+                    Assert.DoesNotContain("开始下载", line.Output);
+                }
+            }
+        }
     }
 }
