@@ -309,10 +309,9 @@ namespace Client
 
         public void PostMess2WorkerThread(Message obj)
         {
-            Message m = obj;
             lock (QMessage)
             {
-                QMessage.Enqueue(m);
+                QMessage.Enqueue(obj);
             }
         }
 
@@ -913,9 +912,9 @@ namespace Client
                 length = data.Length;
 
             byte[] cmd = new byte[6 + length + 2];
-            cmd[0] = (byte)0x5A;
-            cmd[1] = (byte)0xA5;
-            cmd[2] = (byte)0x01;
+            cmd[0] = 0x5A;
+            cmd[1] = 0xA5;
+            cmd[2] = 0x01;
             cmd[3] = function;
             cmd[4] = (byte)(length >> 8);
             cmd[5] = (byte)length;
@@ -1152,7 +1151,7 @@ namespace Client
                         // zero and the last packet reports less than 100. In the 10240-byte
                         // example the first packet shows 12% and the last 87%; DownLoadOK then
                         // hides the bar.
-                        progress = (float)(Offset) / (float)binFileSize * 100;
+                        progress = (float)Offset / binFileSize * 100;
                         if (progress > 100)
                         {
                             progress = 100;
@@ -1389,13 +1388,11 @@ namespace Client
             // Worker loop: about every 10 ms it handles all queued messages, then runs one state
             // step. Download runs inside the state step and blocks the loop, so messages posted
             // during an update, such as a disconnect, wait until it ends.
-            int i = 0;
             ctLog = new Client.Class.FileLog.FileLog("C:\\DebugLog\\BootLoader\\ChildThread.log", true);
             ctLog.WriteLine(Environment.NewLine);
             ctLog.WriteLine("子线程已启动!");
             while (true)
             {
-                i++;
                 System.Threading.Thread.Sleep(10);
                 MessageCheck();
                 PramSta_Ckeck();
@@ -1552,8 +1549,7 @@ namespace Client
             Of.Filter = "程序文件(*.JMBin)|*.JMBin";
             if (Of.ShowDialog() == DialogResult.OK)
             {
-                string src = Of.FileName;
-                Box_FirmwarePath.Text = src;
+                Box_FirmwarePath.Text = Of.FileName;
             }
 
         }
